@@ -227,8 +227,8 @@ public class Camera
         float fAngleZ = 0f;
 
         int x, y;
-        x = 100;
-        y = 100;
+        x = System.Windows.Forms.Cursor.Position.X;
+        y = System.Windows.Forms.Cursor.Position.Y;
 
         if ((x == nMidX) && (y == nMidY))
             return;
@@ -344,6 +344,7 @@ public class Camera
         // perpendicular even if the given up was not.
         Vector vView = m_lookAt.Normalise();
         Vector vStrafe = vView.CrossProd(m_up).Normalise();
+        m_strafe = vStrafe;
         // Overwrites m_up, which later rotations then use as their reference.
         m_up = vStrafe.CrossProd(vView);
 

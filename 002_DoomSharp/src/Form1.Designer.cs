@@ -28,7 +28,7 @@ namespace DoomSharp
         System.Threading.ThreadPriority.AboveNormal;
 
       BraviRel.Map map = BraviRel.Map.FromFile(Application.StartupPath+"/testmap.dsm");
-      map.GetMapExtents(ref mapWidthX, ref mapDepthZ);
+      map.GetMapExtents(out mapWidthX, out mapDepthZ);
       cam = map.StartCam;
 
       this.SetClientSizeCore(cam.ScreenSize.Width, cam.ScreenSize.Height);
@@ -42,7 +42,7 @@ namespace DoomSharp
         this.CreateGraphics(), 100, 0.8f);
       device.FullClear(System.Drawing.Color.Black);
       device.RenderMode =
-        BraviRel.TexEng.SceneRenderingMode.DitheredTextured;
+        BraviRel.TexEng.SceneRenderingMode.Textured;
 
       BraviRel.Primitive.Cam = cam;
       BraviRel.Primitive.Renderer = device;
@@ -61,7 +61,7 @@ namespace DoomSharp
 
       Show();
       Application.DoEvents();
-      GameLoop();
+      BeginInvoke(new MethodInvoker(GameLoop));
     }
 
     private void GameLoop()
@@ -76,6 +76,7 @@ namespace DoomSharp
 
         Application.DoEvents();
       }
+      Environment.Exit(0);
     }
 
     private void MoveCamera()

@@ -9,11 +9,14 @@ namespace DoomSharp
     /// The main entry point for the application.
     /// </summary>
     [STAThread]
-    static void Main()
+    static void Main(string[] args)
     {
       // Must run before any window is created for visual styles to apply.
       Application.EnableVisualStyles();
-      Application.Run(new Form1());
+      if (args.Length > 0 && args[0] == "experiment")
+        Application.Run(new experiment());
+      else
+        Application.Run(new Form1());
     }
   }
 }

@@ -52,11 +52,10 @@ namespace BraviRel
                 // The binder limits deserialization to the listed map types; any other type
                 // throws, and FromFile then returns null.
                 deserializer.Binder = new MapBinder();
-                // The stream is closed only on success; on an exception it stays open until it is
-                // finalized.
-                FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.None);
-                ret = (Map)deserializer.Deserialize(fs);
-                fs.Close();
+                using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.None))
+                {
+                    ret = (Map)deserializer.Deserialize(fs);
+                }
 
                 return ret;
             }

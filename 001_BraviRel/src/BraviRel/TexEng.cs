@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
@@ -86,6 +87,10 @@ namespace BraviRel {
         public void Clear(Color background) {
             grBuffer.FillRectangle(new SolidBrush(background), 0, 0,
                                         buffer.Width, buffer.Height);
+        }
+        public void FullClear(Color background) {
+            Clear(background);
+            output.Clear(background);
         }
         public void Present() {
             output.DrawImageUnscaled(buffer, 0, 0);
@@ -220,6 +225,22 @@ namespace BraviRel {
             low.MakeTransparent(shadowColor);
             upper = upp;
             lower = low;
+        }
+        public bool LoadTextures(List<Image> images) {
+            if (images == null || images.Count == 0) return false;
+            textures = new Bitmap[images.Count, 2];
+            texRects = new Rectangle[images.Count];
+            try {
+                for (int i = 0; i < images.Count; i++) {
+                    Image img = images[i];
+                    SplitSquareTexture(ref img, out textures[i, 0], out textures[i, 1]);
+                    texRects[i] = new Rectangle(new Point(), img.Size);
+                }
+            } catch {
+                return false;
+            }
+            numTextures = images.Count;
+            return true;
         }
         public enum SceneRenderingMode {
             Textured,
