@@ -11,9 +11,9 @@ using Xunit;
 
 public class GameTests
 {
-    private static HashSet<int> Colours(Bitmap image)
+    private static List<int> Colours(Bitmap image)
     {
-        HashSet<int> colours = new HashSet<int>();
+        List<int> colours = new List<int>();
         for (int x = 0; x < image.Width; x += 4)
             for (int y = 0; y < image.Height; y += 4)
                 colours.Add(image.GetPixel(x, y).ToArgb());
@@ -44,14 +44,14 @@ public class GameTests
 
         Culling.DrawMap();
         device.Present();
-        HashSet<int> start = Colours(screen);
-        Assert.Subset(start, textureColours);
+        List<int> start = Colours(screen);
+        Assert.Subset(new HashSet<int>(start), textureColours);
 
         device.Clear(Color.Black);
         cam.PositionCamera(new Vector(mapWidthX, mapDepthZ, -mapDepthZ * 0.8f), new Vector(0, -0.7f, 1), new Vector(0, 1, 0));
         Culling.DrawMap();
         device.Present();
-        Assert.Subset(Colours(screen), textureColours);
+        Assert.Subset(new HashSet<int>(Colours(screen)), textureColours);
         Assert.NotEqual(start, Colours(screen));
     }
 
