@@ -51,8 +51,9 @@ public class GameTests
         cam.PositionCamera(new Vector(mapWidthX, mapDepthZ, -mapDepthZ * 0.8f), new Vector(0, -0.7f, 1), new Vector(0, 1, 0));
         Culling.DrawMap();
         device.Present();
-        Assert.Subset(new HashSet<int>(Colours(screen)), textureColours);
-        Assert.NotEqual(start, Colours(screen));
+        List<int> overview = Colours(screen);
+        Assert.Subset(new HashSet<int>(overview), textureColours);
+        Assert.NotEqual(start, overview);
     }
 
     [Fact]

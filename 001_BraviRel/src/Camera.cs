@@ -227,8 +227,9 @@ public class Camera
         float fAngleZ = 0f;
 
         int x, y;
-        x = System.Windows.Forms.Cursor.Position.X;
-        y = System.Windows.Forms.Cursor.Position.Y;
+        Point cursor = System.Windows.Forms.Cursor.Position;
+        x = cursor.X;
+        y = cursor.Y;
 
         if ((x == nMidX) && (y == nMidY))
             return;
