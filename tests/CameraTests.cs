@@ -35,16 +35,17 @@ public class CameraTests
     [Fact]
     public void MoveAndRotate()
     {
+        // lookAt is the view direction: moving goes along it and keeps it, turning turns it.
         Camera cam = StartCamera();
-        Vector view = cam.LookAt - cam.Position;
         cam.MoveCamera(2);
-        Assert.True(Near(cam.Position, new Vector(1, 1, -2) + view.Normalise() * 2));
-        Assert.True(Near(cam.LookAt - cam.Position, view));
+        Assert.True(Near(cam.Position, new Vector(1, 1, 0)));
+        Assert.True(cam.LookAt == new Vector(0, 0, 1));
+        cam.Update();
+        Assert.True(cam.WorldView * new Vector(1, 1, 3) == new Vector(0, 0, 3));
 
-        cam.PositionCamera(new Vector(1, 1, -2), new Vector(0, 0, 1), new Vector(0, 1, 0));
         cam.RotateView((float)System.Math.PI / 2, 0, 1, 0);
-        Vector turned = cam.LookAt - cam.Position;
-        Assert.True(Near(turned, new Vector(3, -1, 1)));
+        Assert.True(Near(cam.LookAt, new Vector(1, 0, 0)));
+        Assert.True(Near(cam.Position, new Vector(1, 1, 0)));
     }
 
     [Fact]
@@ -53,6 +54,7 @@ public class CameraTests
         Camera cam = StartCamera();
         cam.StrafeCamera(2);
         Assert.True(Near(cam.Position, new Vector(1, 1, -2) + cam.Strafe * 2));
+        Assert.True(cam.LookAt == new Vector(0, 0, 1));
         Assert.Equal(0, cam.Strafe.DotProd(new Vector(0, 0, 1)));
         Assert.Equal(1, cam.Strafe.Magnitude(), 5);
     }

@@ -84,15 +84,26 @@ public class GameTests
             BindingFlags hidden = BindingFlags.Instance | BindingFlags.NonPublic;
             Bitmap grab = (Bitmap)((PictureBox)typeof(experiment).GetField("picS", hidden).GetValue(form)).Image;
             Assert.Equal(new Size(64, 60), grab.Size);
-            Bitmap blit = new Bitmap(455, 450);
-            using (Graphics g = Graphics.FromImage(blit))
+            // Rows of a picture 10 pixels wide take 32 bytes, not a whole number of pixels.
+            Bitmap narrow = new Bitmap(10, 10, PixelFormat.Format24bppRgb);
+            using (Graphics g = Graphics.FromImage(narrow))
             {
-                g.Clear(Color.White);
+                g.Clear(Color.FromArgb(200, 40, 0));
             }
-            Point[] dest = { new Point(0, 0), new Point(200, 50), new Point(180, 255), new Point(50, 300) };
-            typeof(experiment).GetMethod("BlitQuad", hidden).Invoke(form, new object[] { grab, blit, dest });
-            Assert.Equal(grab.GetPixel(30, 30).ToArgb(), blit.GetPixel(100, 150).ToArgb());
-            Assert.Equal(Color.White.ToArgb(), blit.GetPixel(300, 300).ToArgb());
+            foreach (Bitmap source in new[] { grab, narrow })
+            {
+                Bitmap blit = new Bitmap(455, 450);
+                using (Graphics g = Graphics.FromImage(blit))
+                {
+                    g.Clear(Color.White);
+                }
+                Point[] dest = { new Point(0, 0), new Point(200, 50), new Point(180, 255), new Point(50, 300) };
+                typeof(experiment).GetMethod("BlitQuad", hidden).Invoke(form, new object[] { source, blit, dest });
+                int colour = source.GetPixel(0, 0).ToArgb();
+                Assert.Equal(colour, blit.GetPixel(100, 150).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), blit.GetPixel(300, 300).ToArgb());
+                Assert.Subset(new HashSet<int> { colour, Color.White.ToArgb() }, new HashSet<int>(Colours(blit)));
+            }
         }
     }
 }

@@ -18,6 +18,7 @@ public class MathsTests
         Assert.True(a * 2 == 2 * a && a * 2 == new Vector(6, 0, 8));
         Assert.True(a / 2 == 2 / a && a / 2 == new Vector(1.5f, 0, 2));
         Assert.True(a != b);
+        Assert.True(a != null && null != a && !(a == null) && (Vector)null == null);
         Assert.Equal(5, a.Magnitude());
         Assert.True(a.Normalise() == new Vector(0.6f, 0, 0.8f));
         Assert.True(new Vector().Normalise() == new Vector());
@@ -25,6 +26,11 @@ public class MathsTests
         Assert.Equal(1, a.Magnitude(), 5);
         Assert.Equal(0, a.DotProd(b));
         Assert.Equal(Math.PI / 2, a.AngleBetween(b), 5);
+        // Rounding takes the ratio for a vector and itself past 1; a zero vector has no angle.
+        Vector c = new Vector(0.1f, 1, 0.3f);
+        Assert.Equal(0, c.AngleBetween(c));
+        Assert.Equal(Math.PI, c.AngleBetween(-c), 5);
+        Assert.Equal(0, c.AngleBetween(new Vector()));
         Assert.True(new Vector(1, 0, 0).CrossProd(new Vector(0, 1, 0)) == new Vector(0, 0, 1));
         Assert.Equal(new Point(3, 0), new Vector(3.9f, -0.5f, 7).To2DPointFromXY());
     }

@@ -76,6 +76,10 @@ public class RenderTests
         Image disposed = Flat(Red, 8, 8);
         disposed.Dispose();
         Assert.False(Engine(out screen).LoadTextures(new List<Image> { disposed }));
+        // More textures than the engine's 4 fog levels still dispose.
+        TexEng eng = Engine(out screen);
+        Assert.True(eng.LoadTextures(new List<Image> { Flat(Red, 8, 8), Flat(Red, 8, 8), Flat(Red, 8, 8), Flat(Red, 8, 8), Flat(Red, 8, 8) }));
+        eng.Dispose();
     }
 
     [Theory]

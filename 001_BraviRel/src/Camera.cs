@@ -183,12 +183,12 @@ public class Camera
     /// </summary>
     public void RotateView(float angle, float x, float y, float z)
     {
-        // Rodrigues-style rotation of the view vector (lookAt minus position) around the axis (x,
-        // y, z); the axis is expected to be unit length.
+        // Rodrigues-style rotation of the view direction lookAt around the axis (x, y, z); the axis
+        // is expected to be unit length.
         Vector vNewView = new Vector();
 
         // Get the view vector
-        Vector vView = m_lookAt - m_position;
+        Vector vView = m_lookAt;
 
         // Calculate the sine and cosine of the angle once
         float cosTheta = (float)Math.Cos(angle);
@@ -210,9 +210,8 @@ public class Camera
         vNewView.Z += (oneMinusCos * y * z + x * sinTheta) * vView.Y;
         vNewView.Z += (cosTheta + oneMinusCos * z * z) * vView.Z;
 
-        // Now we just add the newly rotated vector to our position to set
-        // our new rotated view of our camera.
-        m_lookAt = m_position + vNewView;
+        // The newly rotated vector is the new view direction of our camera.
+        m_lookAt = vNewView;
     }
 
     /// <summary>
@@ -248,7 +247,7 @@ public class Camera
         else
         {
             // Get the axis to rotate around the x-axis.
-            Vector axis = (m_lookAt - m_position).Normal(m_up);
+            Vector axis = m_lookAt.Normal(m_up);
             // NormaliseThis divides by the magnitude, so a view parallel to up gives a zero cross
             // product and NaN components.
             axis.NormaliseThis();
@@ -269,9 +268,6 @@ public class Camera
     {
         m_position.X += m_strafe.X * speed;
         m_position.Z += m_strafe.Z * speed;
-
-        m_lookAt.X += m_strafe.X * speed;
-        m_lookAt.Z += m_strafe.Z * speed;
     }
 
     /// <summary>
@@ -279,17 +275,11 @@ public class Camera
     /// </summary>
     public void MoveCamera(float speed)
     {
-        Vector vView = m_lookAt - m_position;
-
-        vView.NormaliseThis();
+        Vector vView = m_lookAt.Normalise();
 
         m_position.X += vView.X * speed;
         m_position.Y += vView.Y * speed;
         m_position.Z += vView.Z * speed;
-
-        m_lookAt.X += vView.X * speed;
-        m_lookAt.Y += vView.Y * speed;
-        m_lookAt.Z += vView.Z * speed;
     }
 
     public void CheckForMovement()
@@ -307,7 +297,7 @@ public class Camera
 
     private void UpdateCenter()
     {
-        // Treats lookAt itself as the direction, not lookAt minus position.
+        // lookAt is the view direction, as PositionCamera takes it.
         Vector direction = m_lookAt.Normalise();
         direction *= m_sphereRadius;
 

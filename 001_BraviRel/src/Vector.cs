@@ -74,6 +74,7 @@ public class Vector
     /// </summary>
     public static bool operator ==(Vector v1, Vector v2)
     {
+        if ((object)v1 == null || (object)v2 == null) return (object)v1 == (object)v2;
         return (v1.X == v2.X && v1.Y == v2.Y && v1.Z == v2.Z ? true : false);
     }
 
@@ -82,6 +83,7 @@ public class Vector
     /// </summary>
     public static bool operator !=(Vector v1, Vector v2)
     {
+        if ((object)v1 == null || (object)v2 == null) return (object)v1 != (object)v2;
         return (v1.X != v2.X || v1.Y != v2.Y || v1.Z != v2.Z ? true : false);
     }
 
@@ -181,9 +183,14 @@ public class Vector
         // Work out the magnitude of the second vector
         m2 = v2.Magnitude();
 
+        // A zero vector has no direction, so, as in Normalise, it gives zero instead of NaN.
+        if (m1 == 0 || m2 == 0)
+            return 0;
+
         // Calculate the dot product of the two vectors using the Dot Product formula. Divide the result by the combined magnitudes
-        // Acos function returns the angle in radians.
-        return (float)Math.Acos((fX * v2.X + fY * v2.Y + fZ * v2.Z) / (m1 * m2));
+        // Acos function returns the angle in radians; rounding can take the ratio just past 1 or -1,
+        // where Acos gives NaN, so it is held to that range.
+        return (float)Math.Acos(Math.Max(-1, Math.Min(1, (fX * v2.X + fY * v2.Y + fZ * v2.Z) / (m1 * m2))));
     }
 
     /// <summary>

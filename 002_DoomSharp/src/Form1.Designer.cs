@@ -16,6 +16,7 @@ namespace DoomSharp
 
     private bool running = true;
     private BraviRel.TexEng device;
+    private System.Drawing.Graphics screen;
     private Camera cam;
     private BraviRel.Primitive[] walls;
     private int mapWidthX, mapDepthZ;
@@ -39,7 +40,7 @@ namespace DoomSharp
 
       device = new BraviRel.TexEng(cam.ScreenSize,
         System.Drawing.Imaging.PixelFormat.Format32bppPArgb,
-        this.CreateGraphics(), 100, 0.8f);
+        screen = this.CreateGraphics(), 100, 0.8f);
       device.FullClear(System.Drawing.Color.Black);
       device.RenderMode =
         BraviRel.TexEng.SceneRenderingMode.Textured;
@@ -76,6 +77,8 @@ namespace DoomSharp
 
         Application.DoEvents();
       }
+      device.Dispose();
+      screen.Dispose();
       Environment.Exit(0);
     }
 

@@ -128,6 +128,8 @@ namespace DoomSharp
       // your code doesn't have to do this
       Graphics gr = picD.CreateGraphics();
       gr.DrawImageUnscaled(blit, 0, 0);
+      gr.Dispose();
+      blit.Dispose();
 
       // DEBUG:
       this.Text = (1 / elapsedTime).ToString();
@@ -175,16 +177,16 @@ namespace DoomSharp
       int pitchGrab = bmpDataGrab.Stride;
 
       // number of pixels per line
-      int maxXSource = bmpDataGrab.Stride / 3;
+      int maxXSource = bmpDataGrab.Width;
 
-      // number of pixels per line in the destination bitmap
-      int maxXDest = bmpDataBlit.Stride / 3;
+      // number of bytes per line in the destination bitmap
+      int pitchBlit = bmpDataBlit.Stride;
 
       // Runs through the trajectories
       for (i = 0; i < length; ++i)
       {
-        // Finds out the 'y' of the 'grab' bitmap from which we are going to copy
-        int ySource = (int)((i / length) * hSource) * pitchGrab / 3;
+        // Finds out the byte offset of the line of the 'grab' bitmap from which we are going to copy
+        int ySource = (int)((i / length) * hSource) * pitchGrab;
 
         // updates the line to follow from 'A.GetNext()' to 'B.GetNext()'
         line = new Trajectory(A.GetNext(), B.GetNext());
@@ -209,7 +211,7 @@ namespace DoomSharp
           x = (int)((j / lineLength) * maxXSource);
 
           // let's do the blitting
-          *(Y * maxXDest + pBlit + X) = *(ySource + pGrab + x);
+          *((RGB24*)((byte*)pBlit + Y * pitchBlit) + X) = *((RGB24*)((byte*)pGrab + ySource) + x);
         }
       }
       // unlock the bitmaps

@@ -109,11 +109,12 @@ namespace BraviRel
             try
             {
                 BinaryFormatter serializer = new BinaryFormatter();
-                FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None);
-
-                serializer.Serialize(fs, this);
-                fs.Flush();
-                fs.Close();
+                using (FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None))
+                {
+                    serializer.Serialize(fs, this);
+                    fs.Flush();
+                    fs.Close();
+                }
 
                 return true;
             }

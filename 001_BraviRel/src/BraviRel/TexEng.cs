@@ -85,7 +85,8 @@ namespace BraviRel {
         }
         //*******************************
         public void Clear(Color background) {
-            grBuffer.FillRectangle(new SolidBrush(background), 0, 0,
+            using (Brush brush = new SolidBrush(background))
+                grBuffer.FillRectangle(brush, 0, 0,
                                         buffer.Width, buffer.Height);
         }
         public void FullClear(Color background) {
@@ -111,7 +112,8 @@ namespace BraviRel {
                             // Triangles at or beyond polygonSubstitutionDistance get a flat
                             // fog-grey fill instead of the texture.
                             if (tri.Distance >= polygonSubstitutionDistance) {
-                                grBuffer.FillPolygon(GetFogBrush(tri.Distance),
+                                using (Brush fogBrush = GetFogBrush(tri.Distance))
+                                    grBuffer.FillPolygon(fogBrush,
                                                         new PointF[] {
 															tri.A, tri.B, tri.C});
                             } else {
@@ -211,6 +213,7 @@ namespace BraviRel {
 													new Point(xmin, ymax),
 													new Point(xmax, ymin + 2),
 													new Point(xmax, ymax)});
+            gr.Dispose();
             // shadowing corners of lower image
             gr = Graphics.FromImage(low);
             gr.CompositingMode = CompositingMode.SourceCopy;
@@ -220,6 +223,7 @@ namespace BraviRel {
 													new Point(xmax, ymin),
 													new Point(xmin, ymax - 2)});
             gr.Dispose();
+            shadow.Dispose();
             // making transparent color of textures
             upp.MakeTransparent(shadowColor);
             low.MakeTransparent(shadowColor);
@@ -258,8 +262,8 @@ namespace BraviRel {
             for (int i = 0; i < numTextures; i++) {
                 if (textures[i, 0] != null) textures[i, 0].Dispose();
                 if (textures[i, 1] != null) textures[i, 1].Dispose();
-                if (fog[i] != null) fog[i].Dispose();
             }
+            for (int i = 0; i < fog.Length; i++) fog[i].Dispose();
             textures = null; fog = null; texRects = null; numTextures = 0;
         }
         #endregion
