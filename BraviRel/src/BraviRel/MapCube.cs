@@ -76,47 +76,47 @@ namespace BraviRel
             points = new Vector[6, 4];
             // Vertex order sets how texture coordinates map onto each face; WallPart expects TL,
             // TR, BR, BL.
-            if (TexIndex[SIDE_FLOOR] > -1)
+            if (TexIndex[SIDE_FLOOR] > PANEL_ABSENT)
             {
-                points[0, 0] = bbl2;
-                points[0, 1] = bbr;
-                points[0, 2] = tbl;
-                points[0, 3] = tbl2;
+                points[SIDE_FLOOR, 0] = bbl2;
+                points[SIDE_FLOOR, 1] = bbr;
+                points[SIDE_FLOOR, 2] = tbl;
+                points[SIDE_FLOOR, 3] = tbl2;
             }
-            if (TexIndex[SIDE_CEILING] > -1)
+            if (TexIndex[SIDE_CEILING] > PANEL_ABSENT)
             {
-                points[1, 0] = ttr;
-                points[1, 1] = tbr;
-                points[1, 2] = bbl;
-                points[1, 3] = btl;
+                points[SIDE_CEILING, 0] = ttr;
+                points[SIDE_CEILING, 1] = tbr;
+                points[SIDE_CEILING, 2] = bbl;
+                points[SIDE_CEILING, 3] = btl;
             }
-            if (TexIndex[SIDE_NORTH] > -1)
+            if (TexIndex[SIDE_NORTH] > PANEL_ABSENT)
             {
-                points[2, 0] = bbl;
-                points[2, 1] = tbr;
-                points[2, 2] = tbl;
-                points[2, 3] = bbr;
+                points[SIDE_NORTH, 0] = bbl;
+                points[SIDE_NORTH, 1] = tbr;
+                points[SIDE_NORTH, 2] = tbl;
+                points[SIDE_NORTH, 3] = bbr;
             }
-            if (TexIndex[SIDE_EAST] > -1)
+            if (TexIndex[SIDE_EAST] > PANEL_ABSENT)
             {
-                points[3, 0] = tbr;
-                points[3, 1] = ttr;
-                points[3, 2] = tbl2;
-                points[3, 3] = tbl;
+                points[SIDE_EAST, 0] = tbr;
+                points[SIDE_EAST, 1] = ttr;
+                points[SIDE_EAST, 2] = tbl2;
+                points[SIDE_EAST, 3] = tbl;
             }
-            if (TexIndex[SIDE_SOUTH] > -1)
+            if (TexIndex[SIDE_SOUTH] > PANEL_ABSENT)
             {
-                points[4, 0] = ttr;
-                points[4, 1] = btl;
-                points[4, 2] = bbl2;
-                points[4, 3] = tbl2;
+                points[SIDE_SOUTH, 0] = ttr;
+                points[SIDE_SOUTH, 1] = btl;
+                points[SIDE_SOUTH, 2] = bbl2;
+                points[SIDE_SOUTH, 3] = tbl2;
             }
-            if (TexIndex[SIDE_WEST] > -1)
+            if (TexIndex[SIDE_WEST] > PANEL_ABSENT)
             {
-                points[5, 0] = btl;
-                points[5, 1] = bbl;
-                points[5, 2] = bbr;
-                points[5, 3] = bbl2;
+                points[SIDE_WEST, 0] = btl;
+                points[SIDE_WEST, 1] = bbl;
+                points[SIDE_WEST, 2] = bbr;
+                points[SIDE_WEST, 3] = bbl2;
             }
 
             List<WallPart> wallParts = new List<WallPart>();
