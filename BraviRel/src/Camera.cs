@@ -84,7 +84,7 @@ public class Camera
         m_widthNearPlane = 2 * (float)Math.Tan(45) * m_nearPlane;
         m_widthFarPlane = 2 * (float)Math.Tan(45) * (m_nearPlane + m_farPlane);
 
-        float ratio = (float)m_screenWidth / (float)m_screenHeight;
+        float ratio = (float)m_screenWidth / m_screenHeight;
 
         m_heightNearPlane = m_widthNearPlane / ratio;
         m_heightFarPlane = m_widthFarPlane / ratio;
@@ -233,8 +233,8 @@ public class Camera
         if ((x == nMidX) && (y == nMidY))
             return;
 
-        fAngleY = (float)(nMidX - x) / 500.0f;
-        fAngleZ = (float)(nMidY - y) / 500.0f;
+        fAngleY = (nMidX - x) / 500.0f;
+        fAngleZ = (nMidY - y) / 500.0f;
 
         // Accumulated pitch is clamped to -1..1 radians; once it is over the limit the vertical
         // rotation is skipped for this call, while the yaw still applies.
@@ -379,8 +379,8 @@ public class Camera
 
         // Both axes scale by the half width, so pixels stay square on a 4:3 screen; X is
         // subtracted, which mirrors it on screen.
-        float x = m_centerWidth - objectView.X / objectView.Z / (m_effectiveFOV) * (m_centerWidth);
-        float y = m_centerHeight - objectView.Y / objectView.Z / (m_effectiveFOV) * (m_centerWidth);
+        float x = m_centerWidth - objectView.X / objectView.Z / m_effectiveFOV * m_centerWidth;
+        float y = m_centerHeight - objectView.Y / objectView.Z / m_effectiveFOV * m_centerWidth;
 
         return new Vector(x, y, 0);
     }
@@ -391,17 +391,17 @@ public class Camera
     public bool ViewScreen(Vector[] objectView, ref System.Drawing.PointF[] thisPoint)
     {
         // For wall vertices
-        thisPoint[0].X = m_centerWidth - objectView[0].X / objectView[0].Z / ((m_effectiveFOV)) * ((m_centerWidth));
-        thisPoint[0].Y = m_centerHeight - objectView[0].Y / objectView[0].Z / ((m_effectiveFOV)) * ((m_centerWidth));
+        thisPoint[0].X = m_centerWidth - objectView[0].X / objectView[0].Z / m_effectiveFOV * m_centerWidth;
+        thisPoint[0].Y = m_centerHeight - objectView[0].Y / objectView[0].Z / m_effectiveFOV * m_centerWidth;
 
-        thisPoint[1].X = m_centerWidth - objectView[1].X / objectView[1].Z / ((m_effectiveFOV)) * ((m_centerWidth));
-        thisPoint[1].Y = m_centerHeight - objectView[1].Y / objectView[1].Z / ((m_effectiveFOV)) * ((m_centerWidth));
+        thisPoint[1].X = m_centerWidth - objectView[1].X / objectView[1].Z / m_effectiveFOV * m_centerWidth;
+        thisPoint[1].Y = m_centerHeight - objectView[1].Y / objectView[1].Z / m_effectiveFOV * m_centerWidth;
 
-        thisPoint[2].X = m_centerWidth - objectView[2].X / objectView[2].Z / ((m_effectiveFOV)) * ((m_centerWidth));
-        thisPoint[2].Y = m_centerHeight - objectView[2].Y / objectView[2].Z / ((m_effectiveFOV)) * ((m_centerWidth));
+        thisPoint[2].X = m_centerWidth - objectView[2].X / objectView[2].Z / m_effectiveFOV * m_centerWidth;
+        thisPoint[2].Y = m_centerHeight - objectView[2].Y / objectView[2].Z / m_effectiveFOV * m_centerWidth;
 
-        thisPoint[3].X = m_centerWidth - objectView[3].X / objectView[3].Z / ((m_effectiveFOV)) * ((m_centerWidth));
-        thisPoint[3].Y = m_centerHeight - objectView[3].Y / objectView[3].Z / ((m_effectiveFOV)) * ((m_centerWidth));
+        thisPoint[3].X = m_centerWidth - objectView[3].X / objectView[3].Z / m_effectiveFOV * m_centerWidth;
+        thisPoint[3].Y = m_centerHeight - objectView[3].Y / objectView[3].Z / m_effectiveFOV * m_centerWidth;
 
         return true;
     }

@@ -75,7 +75,7 @@ public class Vector
     public static bool operator ==(Vector v1, Vector v2)
     {
         if ((object)v1 == null || (object)v2 == null) return (object)v1 == (object)v2;
-        return (v1.X == v2.X && v1.Y == v2.Y && v1.Z == v2.Z ? true : false);
+        return v1.X == v2.X && v1.Y == v2.Y && v1.Z == v2.Z;
     }
 
     /// <summary>
@@ -84,7 +84,7 @@ public class Vector
     public static bool operator !=(Vector v1, Vector v2)
     {
         if ((object)v1 == null || (object)v2 == null) return (object)v1 != (object)v2;
-        return (v1.X != v2.X || v1.Y != v2.Y || v1.Z != v2.Z ? true : false);
+        return v1.X != v2.X || v1.Y != v2.Y || v1.Z != v2.Z;
     }
 
     public static Vector operator +(Vector v1, Vector v2)
@@ -132,7 +132,7 @@ public class Vector
 
     public float Magnitude()
     {
-        return (float)Math.Sqrt((fX * fX + fY * fY + fZ * fZ));
+        return (float)Math.Sqrt(fX * fX + fY * fY + fZ * fZ);
     }
 
     /// <summary>

@@ -129,7 +129,7 @@ namespace BraviRel {
                                                                 a,
                                                                 tri.B,
                                                                 tri.C},
-                                                        (RectangleF)texRects[tri.TextureNum],
+                                                        texRects[tri.TextureNum],
                                                         GraphicsUnit.Pixel,
                                                         GetFogAttrib(tri.Distance));
                             }
