@@ -29,12 +29,12 @@ namespace DoomSharp
       length = (int)Math.Sqrt(dx * dx + dy * dy);
 
       // compute the increments between start and end points
-      FillLists();
+      ComputeIncrements();
     }
 
     // this function computes the per-step increments
     // from startpoint to endpoint
-    private void FillLists()
+    private void ComputeIncrements()
     {
       // increments for the iteration
       incX = dx / length;
@@ -82,7 +82,7 @@ namespace DoomSharp
         this.length = value;
 
         // updates the increments because of the new length
-        FillLists();
+        ComputeIncrements();
       }
     }
   }

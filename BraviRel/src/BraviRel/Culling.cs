@@ -53,21 +53,21 @@ namespace BraviRel
                     {
                         // The cast assumes every primitive is a WallPart; any other type throws
                         // InvalidCastException.
-                        WallPart temp = (WallPart)item;
+                        WallPart wall = (WallPart)item;
 
-                        if (InsideSphere(temp.WPoints, tempPos))
+                        if (InsideSphere(wall.WPoints, tempPos))
                         {
-                            tempWalls.Add(temp);
+                            tempWalls.Add(wall);
                         }
                     }
 
-                    Primitive[] temp2 = new Primitive[tempWalls.Count];
+                    Primitive[] cellWalls = new Primitive[tempWalls.Count];
                     for (int j = 0; j < tempWalls.Count; j++)
                     {
-                        temp2[j] = (Primitive)tempWalls[j];
+                        cellWalls[j] = (Primitive)tempWalls[j];
                     }
 
-                    abstractMap[x, z] = temp2;
+                    abstractMap[x, z] = cellWalls;
 
                     tempWalls.Clear();
                 }
